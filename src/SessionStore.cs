@@ -90,9 +90,6 @@ public static class SessionStore
             // Without overwrite, Move throws once session.json already exists.
             File.Move(tempPath, SessionPath, overwrite: true);
         }
-        catch (Exception)
-        {
-        }
         finally
         {
             // Releasing here covers the early return and any failed write; otherwise every later

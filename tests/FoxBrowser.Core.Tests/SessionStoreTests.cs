@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -57,12 +58,15 @@ public sealed class SessionStoreTests
     }
 
     [Fact]
-    public async Task SaveAsync_WithNoTabs_LeavesThePreviousSessionAsItWas()
+    public async Task SaveAsync_WithNoTabsOrAFailedRead_LeavesThePreviousSessionAsItWas()
     {
         await SessionStore.SaveAsync(new[] { new BrowserTab { Address = "https://kept.example/" } }, 0);
         var before = File.ReadAllText(SessionPath);
 
         await SessionStore.SaveAsync(Array.Empty<BrowserTab>(), 0);
+        // A tab whose state can't be read fails the save, and the caller must hear of it.
+        var unreadable = new[] { 1 }.Select<int, BrowserTab>(_ => throw new InvalidOperationException());
+        await Assert.ThrowsAsync<InvalidOperationException>(() => SessionStore.SaveAsync(unreadable, 0));
 
         Assert.Equal(before, File.ReadAllText(SessionPath));
     }
