@@ -113,7 +113,15 @@ public sealed class ShortcutManager
             return false;
         }
 
-        gesture = new KeyGesture(key, modifiers);
+        try
+        {
+            gesture = new KeyGesture(key, modifiers);
+        }
+        catch (System.NotSupportedException)
+        {
+            // KeyGesture throws for a combination it does not accept, such as Shift with a letter.
+            return false;
+        }
         return true;
     }
 
