@@ -27,7 +27,7 @@ public sealed class TabSnapshot
 public sealed class Session
 {
     public int ActiveTabIndex { get; init; }
-    public System.Collections.Generic.List<TabSnapshot> Tabs { get; init; } = new();
+    public List<TabSnapshot> Tabs { get; init; } = new();
 }
 
 /// <summary>
